@@ -33,8 +33,8 @@ public class GUIManager : MonoBehaviour {
     /// </summary>
 	void Start () {
         
-        updateCoinsLabel();
         checkUserLevel();
+        updateCoinsLabel();
         QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("_QualityLevel"));
     }
 
