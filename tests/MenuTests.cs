@@ -16,11 +16,6 @@ public class MenuTests
 		return Object.FindObjectsOfType<CarSelection>()[0];
 	}
 
-	static float Turned (float from, float to)
-	{
-		return ((to - from) % 360 + 540) % 360 - 180;
-	}
-
 	[Fact]
 	public void MainMenuShowsBalancesAndLevelAndRunsItsButtons ()
 	{
@@ -141,21 +136,21 @@ public class MenuTests
 		Transform car = GameObject.Find("Car_1(Clone)").transform;
 		float yaw = car.eulerAngles.y;
 		Scenes.Play(1);
-		Assert.Equal(5, Turned(yaw, car.eulerAngles.y), 1);
+		Assert.Equal(5, Mathf.DeltaAngle(yaw, car.eulerAngles.y), 1);
 
 		Host.Press("Fire1", true, new Vector3(Screen.width / 2, Screen.height / 2, 0));
 		Scenes.Play(1 / 30f);
 		yaw = car.eulerAngles.y;
 		Host.Drag(new Vector2(30, 0));
 		Scenes.Play(1 / 30f);
-		Assert.Equal(-30, Turned(yaw, car.eulerAngles.y), 1);
+		Assert.Equal(-30, Mathf.DeltaAngle(yaw, car.eulerAngles.y), 1);
 
 		// Released on the right half, it turns the other way.
 		Host.Press("Fire1", false, new Vector3(Screen.width * 0.8f, Screen.height / 2, 0));
 		Scenes.Play(1 / 30f);
 		yaw = car.eulerAngles.y;
 		Scenes.Play(1);
-		Assert.Equal(-5, Turned(yaw, car.eulerAngles.y), 1);
+		Assert.Equal(-5, Mathf.DeltaAngle(yaw, car.eulerAngles.y), 1);
 	}
 
 	[Fact]

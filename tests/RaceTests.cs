@@ -231,7 +231,7 @@ public class RaceTests
 		Transform windmill = GameObject.Find("Windmill").transform;
 		float yaw = windmill.eulerAngles.y;
 		Scenes.Play(1);
-		Assert.Equal((yaw + 45) % 360, windmill.eulerAngles.y, 1);
+		Assert.Equal(45, Mathf.DeltaAngle(yaw, windmill.eulerAngles.y), 1);
 	}
 
 	[Fact]

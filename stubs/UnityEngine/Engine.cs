@@ -71,7 +71,8 @@ namespace UnityEngine {
 
 		public static float Lerp (float a, float b, float t) { return a + (b - a) * Math.Clamp(t, 0f, 1f); }
 		// Takes the short way round.
-		public static float LerpAngle (float a, float b, float t) { return a + (((b - a) % 360 + 540) % 360 - 180) * Math.Clamp(t, 0f, 1f); }
+		public static float LerpAngle (float a, float b, float t) { return a + DeltaAngle(a, b) * Math.Clamp(t, 0f, 1f); }
+		public static float DeltaAngle (float current, float target) { return ((target - current) % 360 + 540) % 360 - 180; }
 	}
 
 	public static class Random {
