@@ -60,9 +60,15 @@ public class CarTracker : MonoBehaviour, IComparable<CarTracker>
 	{
 		if (lapsCompleted != other.lapsCompleted)
 			return other.lapsCompleted.CompareTo(lapsCompleted);
-		if (NextNumber() != other.NextNumber())
-			return other.NextNumber().CompareTo(NextNumber());
-		return Vector3.Distance(transform.position, currentWaypoint.transform.position).CompareTo(Vector3.Distance(other.transform.position, other.currentWaypoint.transform.position));
+		int next = NextNumber(), otherNext = other.NextNumber();
+		if (next != otherNext)
+			return otherNext.CompareTo(next);
+		return DistanceToWaypoint().CompareTo(other.DistanceToWaypoint());
+	}
+
+	float DistanceToWaypoint ()
+	{
+		return Vector3.Distance(transform.position, currentWaypoint.transform.position);
 	}
 
 	public string FormatTime (float time)

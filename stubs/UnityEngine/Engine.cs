@@ -162,8 +162,9 @@ namespace UnityEngine {
 			foreach (Collider collider in Object.FindObjectsOfType<Collider>()) {
 				Vector3 toCenter = collider.transform.position - ray.origin;
 				float along = Vector3.Dot(toCenter, ray.direction), miss = collider.radius * collider.radius - (Vector3.Dot(toCenter, toCenter) - along * along);
-				if (along > 0 && miss >= 0 && along - MathF.Sqrt(miss) < nearest) {
-					nearest = along - MathF.Sqrt(miss);
+				float entry = miss >= 0 ? along - MathF.Sqrt(miss) : float.MaxValue;
+				if (along > 0 && entry < nearest) {
+					nearest = entry;
 					hitInfo.collider = collider;
 				}
 			}
