@@ -253,7 +253,7 @@ public class RaceTests
 		b.currentWaypoint = c.currentWaypoint = checkpoint(4);
 		b.transform.position = checkpoint(2).transform.position;
 		c.transform.position = checkpoint(3).transform.position;
-		List<CarTracker> order = new List<CarTracker> { b, c, a };
+		List<CarTracker> order = new List<CarTracker> { c, b, a };
 		order.Sort();
 		Assert.Equal(new[] { a, c, b }, order);
 		b.currentWaypoint = checkpoint(5);
