@@ -192,7 +192,7 @@ public static class Program
 			if (race.RaceUI.activeSelf && step % 4 == 0)
 				Show("HUD", race.TimeLbl, race.LapsLbl, race.PosLbl, race.MphLbl);
 		}
-		Show("Results", race.EndPosition, race.EndTime, race.EndtargetTime, race.CoinsEarn, race.CoinsBonus, race.TotalCoins);
+		Show("Results", race.Winlose, race.EndPosition, race.EndTime, race.EndtargetTime, race.CoinsEarn, race.CoinsBonus, race.TotalCoins);
 
 		Scenes.Click("MainMenu");
 		Scenes.Play(0.5f);

@@ -291,10 +291,15 @@ public class RaceManager : MonoBehaviour
 					} else {
 						MassagesText.text = "YOU NEED TO 1ST POSITION TO OPEN NEXT LEVEL!!!";
 					}
-                    MassagesText.text = "YOU LOSE!!!";
+                    Winlose.text = "YOU LOSE!!!";
                 }
                 RaceUI.SetActive(false);
-                StartCoroutine("raceResult");
+                // FINISHED lasts, so the results are started once.
+                if (!resultStarted)
+                {
+                    resultStarted = true;
+                    StartCoroutine("raceResult");
+                }
 
                 break;
             default:
@@ -359,11 +364,12 @@ public class RaceManager : MonoBehaviour
     public void ResetCar()
     {
 
-        // Moves the car above its current checkpoint, facing it, with its velocity cleared.
+        // Turns the car to face its current checkpoint from where it is, then moves it above that
+        // checkpoint with its velocity cleared.
         CurrentPlayer.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        CurrentPlayer.transform.LookAt(CurrentPlayer.GetComponent<CarTracker>().currentWaypoint.transform.position);
         CurrentPlayer.transform.position = CurrentPlayer.GetComponent<CarTracker>().currentWaypoint.transform.position;
         CurrentPlayer.transform.position = CurrentPlayer.transform.position += new Vector3(0, 0.5f, 0);
-        CurrentPlayer.transform.LookAt(CurrentPlayer.GetComponent<CarTracker>().currentWaypoint.transform.position);
     }
 
     public void RestartGame()
@@ -419,6 +425,7 @@ public class RaceManager : MonoBehaviour
 	public Image mphVal;
   
     float maxSpeed;
+    bool resultStarted;
 
     [Header("Result UI")]
     public Text Winlose;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class USP_SmoothFollow : MonoBehaviour
 {
@@ -16,10 +17,11 @@ public class USP_SmoothFollow : MonoBehaviour
     public float height = 5.0f;
 
     // Use this for initialization
-    void Start()
+    IEnumerator Start()
     {
-        // CurrentPlayer is spawned in RaceManager.Start, so the car exists only if that Start has
-        // already run.
+        // CurrentPlayer is spawned in RaceManager.Start, which may run after this one, so the
+        // target is taken after the yield, once every Start of the frame has run.
+        yield return null;
         target = RaceManager.instance.CurrentPlayer.transform;
       
     }

@@ -153,6 +153,10 @@ public class RaceTests
 		Assert.InRange(bonus, 50, 99);
 		Assert.Equal("Total  : " + (250 + bonus), race.TotalCoins.text);
 		Assert.Equal("unlocked", PlayerPrefs.GetString("Stage1_Level2"));
+		// The results are worked out once: the bonus stays as first shown.
+		string shown = race.CoinsBonus.text;
+		Scenes.Play(1);
+		Assert.Equal(shown, race.CoinsBonus.text);
 
 		// Finishing behind an opponent is a loss, with the fixed rewards and no unlock.
 		race = Race(opponents: 2);
@@ -160,7 +164,7 @@ public class RaceTests
 		Controller(race).maxspeed = 60;
 		PlayUntil(() => race.state == RaceState.FINISHED);
 		Scenes.Play(3.2f);
-		Assert.Equal("YOU LOSE!!!", race.MassagesText.text);
+		Assert.Equal(("YOU NEED TO 1ST POSITION TO OPEN NEXT LEVEL!!!", "YOU LOSE!!!"), (race.MassagesText.text, race.Winlose.text));
 		Assert.Equal("Race Rewards : 50", race.CoinsEarn.text);
 		Assert.InRange(int.Parse(race.CoinsBonus.text.Split(": ")[1]), 5, 34);
 		Assert.False(PlayerPrefs.HasKey("Stage1_Level2"));
@@ -170,7 +174,7 @@ public class RaceTests
 		Assert.Equal(RaceState.RACING, race.state);
 		Scenes.Play(0.2f);
 		Assert.Equal(RaceState.FINISHED, race.state);
-		Assert.Equal("YOU LOSE!!!", race.MassagesText.text);
+		Assert.Equal("TIME ELAPSTED!!!", race.MassagesText.text);
 
 		// KnockOut ends on an opponent's finish.
 		race = Race("KnockOut", opponents: 2);
@@ -197,11 +201,13 @@ public class RaceTests
 		Assert.False(race.PausePanel.activeSelf);
 		Assert.InRange(race.raceTime, time + 0.9f, time + 1.1f);
 
-		Scenes.Click("ResetCar");
+		// The car faces the way it was heading, not down at the checkpoint below it.
 		Transform car = race.CurrentPlayer.transform, checkpoint = race.CurrentPlayer.GetComponent<CarTracker>().currentWaypoint.transform;
+		Vector3 heading = (checkpoint.position - car.position).normalized;
+		Scenes.Click("ResetCar");
 		Assert.Equal(checkpoint.position + new Vector3(0, 0.5f, 0), car.position);
 		Assert.Equal(Vector3.zero, race.CurrentPlayer.GetComponent<Rigidbody>().velocity);
-		Assert.Equal(-1, car.forward.y, 3);
+		Assert.Equal(1, Vector3.Dot(car.forward, heading), 3);
 
 		Scenes.Click("Pause");
 		Scenes.Click("RestartGame");
@@ -232,6 +238,12 @@ public class RaceTests
 		float yaw = windmill.eulerAngles.y;
 		Scenes.Play(1);
 		Assert.Equal(45, Mathf.DeltaAngle(yaw, windmill.eulerAngles.y), 1);
+
+		// A camera whose Start runs before RaceManager's still gets the player's car.
+		Host.AddScene("CameraFirst", () => { new GameObject("Chase Camera").AddComponent<USP_SmoothFollow>(); Scenes.Race(); });
+		Application.LoadLevel("CameraFirst");
+		Scenes.Play(0.1f);
+		Assert.Same(RaceManager.instance.CurrentPlayer.transform, GameObject.Find("Chase Camera").GetComponent<USP_SmoothFollow>().target);
 	}
 
 	[Fact]

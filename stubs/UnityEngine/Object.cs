@@ -178,7 +178,9 @@ namespace UnityEngine {
 			foreach (MonoBehaviour behaviour in Running())
 				if (!behaviour.started) {
 					behaviour.started = true;
-					Call(behaviour, "Start");
+					// A Start that returns IEnumerator runs as a coroutine.
+					if (Call(behaviour, "Start") is IEnumerator routine)
+						Resume(behaviour, routine);
 				}
 			Each("Update");
 			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
