@@ -102,9 +102,9 @@ public class RaceManager : MonoBehaviour
         // aiming at "Checkpoint1".
         foreach (CarTracker c in FindObjectsOfType<CarTracker>())
         {
-            allPlayers.Add(c.GetComponent<CarTracker>());
-            c.GetComponent<CarTracker>().currentWaypoint = GameObject.Find("Checkpoint1").GetComponent<Checkpoint>();
-            c.GetComponent<CarTracker>().state = RaceState.PRE_START;
+            allPlayers.Add(c);
+            c.currentWaypoint = GameObject.Find("Checkpoint1").GetComponent<Checkpoint>();
+            c.state = RaceState.PRE_START;
         }
     }
 
@@ -158,7 +158,7 @@ public class RaceManager : MonoBehaviour
         MassagesText.text = string.Empty;
         foreach (CarTracker c in allPlayers)
         {
-            c.GetComponent<CarTracker>().state = RaceState.RACING;
+            c.state = RaceState.RACING;
         }
 
         // This also enables the opponents that were disabled at spawn.
@@ -254,7 +254,7 @@ public class RaceManager : MonoBehaviour
 						
 
 						targetTime -= Time.deltaTime;
-						TimeLeft.text = (FormatTime (targetTime)).ToString ();
+						TimeLeft.text = FormatTime (targetTime);
 
 						if (targetTime < 0) {
 								state = RaceState.FINISHED;
@@ -263,11 +263,11 @@ public class RaceManager : MonoBehaviour
 				
 
 					} else {
-						TimeLeft.GetComponent<Text> ().enabled = false;	
+						TimeLeft.enabled = false;	
 	
 					}
 
-                TimeLbl.text = (CurrentPlayer.GetComponent<CarTracker>().FormatTime(raceTime)).ToString();
+                TimeLbl.text = CurrentPlayer.GetComponent<CarTracker>().FormatTime(raceTime);
                 LapsLbl.text = "Lap : " + CurrentPlayer.GetComponent<CarTracker>().lapsCompleted.ToString() + "/" + raceLaps;
                 PosLbl.text = "Pos : " + CurrentPlayer.GetComponent<CarTracker>().currentPosition.ToString() + "/" + allPlayers.Count;
 
@@ -369,7 +369,7 @@ public class RaceManager : MonoBehaviour
         CurrentPlayer.GetComponent<Rigidbody>().velocity = Vector3.zero;
         CurrentPlayer.transform.LookAt(CurrentPlayer.GetComponent<CarTracker>().currentWaypoint.transform.position);
         CurrentPlayer.transform.position = CurrentPlayer.GetComponent<CarTracker>().currentWaypoint.transform.position;
-        CurrentPlayer.transform.position = CurrentPlayer.transform.position += new Vector3(0, 0.5f, 0);
+        CurrentPlayer.transform.position += new Vector3(0, 0.5f, 0);
     }
 
     public void RestartGame()

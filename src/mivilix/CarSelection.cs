@@ -83,11 +83,11 @@ public class CarSelection : MonoBehaviour {
 	void Start(){
 
 		GameObject.Find("Car_11").SetActive(false);
-		Accept.GetComponent<Button>().onClick.AddListener (() => AccOnClick());
+		Accept.onClick.AddListener (() => AccOnClick());
 		buyByCash.onClick.AddListener (() => _buyCash());
 		buyByCoins.onClick.AddListener (() => _buyCoins());
-		nextButton.GetComponent<Button>().onClick.AddListener (() => NextArrow());
-		prevButton.GetComponent<Button>().onClick.AddListener (() => PrevArrow());
+		nextButton.onClick.AddListener (() => NextArrow());
+		prevButton.onClick.AddListener (() => PrevArrow());
 		selectButton.onClick.AddListener(() => ChooseVehicle());
 		CheckStatus ();
 		CycleVehicles();

@@ -36,7 +36,7 @@ namespace mivilix
 	
 			// This listener is added in code on top of any set in the Inspector, so a Cancel also
 			// wired there runs twice. Cancel only hides the prompt.
-			CancelBt.GetComponent<Button>().onClick.AddListener(Cancel);
+			CancelBt.onClick.AddListener(Cancel);
            
 
 		}
