@@ -182,7 +182,7 @@ public class RaceManager : MonoBehaviour
     IEnumerator raceResult()
     {
         yield return new WaitForSeconds(3);
-        ResulstUI();
+        ResultsUI();
     }
 
     IEnumerator wrongwaywait()
@@ -309,7 +309,7 @@ public class RaceManager : MonoBehaviour
 
     }
 
-    void ResulstUI()
+    void ResultsUI()
     {
         EndRacePanel.SetActive(true);
 
